@@ -12,7 +12,7 @@ using System.Globalization;
 
 namespace plugins
 {
-    using plugins.nfse_pelmetec_rtc;
+    using nfse_pelmetec_rtc;
 
     /// <summary>
     /// Classe básica de implementação das operações para emissors de NFE
@@ -1435,7 +1435,7 @@ namespace plugins
             string cnpj = envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item;
             string dataHora = DateTime.Now.ToString("yyyy-MM-ddThh:mm:ss");
             string numeroNota = "";
-            numeroNota = FunGenericas.retornaNumeroNfse(numeroRps);
+            numeroNota = retornaNumeroNfse(numeroRps);
             string xml = "<RetCancelamento>\n" +
                 " <NfseCancelamento versao=\"2.00\">\n" +
                 "  <Confirmacao>\n" +

@@ -1,0 +1,21 @@
+#pragma warning disable 1591
+
+namespace nfse_pelmetec_rtc {
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse.xsd")]
+    public partial class tcIdentificacaoRps {
+        
+        public string Numero;
+        
+        public string Serie;
+        
+        public sbyte Tipo;
+    }
+}
+
+#pragma warning restore 1591

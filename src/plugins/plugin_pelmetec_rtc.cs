@@ -494,7 +494,6 @@ namespace plugins
 
             destServico.ItemListaServico = origDadosServico.ItemListaServico;
             destServico.CodigoCnaeSpecified = origDadosServico.CodigoCnaeSpecified;
-            destServico.CodigoCnae = origDadosServico.CodigoCnae.ToString();
             destServico.CodigoTributacaoMunicipio = origDadosServico.CodigoTributacaoMunicipio;
             #endregion
 

@@ -95,6 +95,7 @@ public class OperacoesTests : TesteNaPasta
 
         // What the city received: padded RPS number and CNAE, the RTC fields, no credentials in the log.
         Assert.Equal("00042", retorno.Descendants("IdentificacaoRps").Single().Element("Numero").Value);
+        Assert.Equal("dps42", (string)retorno.Descendants("InfDeclaracaoPrestacaoServico").Single().Attribute("Id"));
         XElement servico = retorno.Descendants("Servico").Single();
         Assert.Equal("0452000", (string)servico.Element("CodigoCnae"));
         Assert.Equal(new[] { "115022000", "000", "000001", "100301" },
@@ -167,6 +168,7 @@ public class OperacoesTests : TesteNaPasta
             Assert.Contains("<Codigo>99</Codigo><Mensagem>Arquivo " + CNPJ + ".", resposta);
             Assert.Contains("encontrado na pasta lotes!", resposta);
             Assert.DoesNotContain("<Situacao>9", resposta);
+            Assert.Contains(XDocument.Parse(resposta).Root.Elements(), e => e.Name.LocalName == "ListaMensagemRetorno");
         }
     }
 
@@ -192,6 +194,13 @@ public class OperacoesTests : TesteNaPasta
         nfsetipos.tcInfDeclaracaoPrestacaoServico declaracao = nota.DeclaracaoPrestacaoServico.InfDeclaracaoPrestacaoServico;
         Assert.Equal(452000, declaracao.Servico.CodigoCnae);
         Assert.Equal("44555666000199", declaracao.Tomador.IdentificacaoTomador.CpfCnpj.Item);
+
+        // A provider address with no Complemento and a Tomador address with no Cep.
+        string semComplemento = ConsultaLote("1").Replace("</PrestadorServico>", "<Endereco><Endereco>Rua A</Endereco></Endereco></PrestadorServico>").Replace("<Cep>28900000</Cep>", "");
+        nota = ((ConsultarLoteRpsRespostaListaNfse)plugin.ConverteConsultarLoteRpsResposta(Le<abrasf.ConsultarLoteRpsResposta>(semComplemento)).Item).CompNfse[0].Nfse.InfNfse;
+        Assert.Equal("Rua A", nota.EnderecoPrestadorServico.Endereco);
+        Assert.Null(nota.EnderecoPrestadorServico.Complemento);
+        Assert.Null(nota.DeclaracaoPrestacaoServico.InfDeclaracaoPrestacaoServico.Tomador.Endereco.Cep);
 
         nfsetipos.tcCompNfse porRps = (nfsetipos.tcCompNfse)plugin.ConverteConsultarNfseRpsResposta(Le<abrasf.ConsultarNfseRpsResposta>(ConsultaRps())).Item;
         Assert.Equal("2.00", porRps.Nfse.versao);

@@ -85,10 +85,9 @@ namespace plugins
             // The log copy has Senha and FraseSecreta masked, because the converted request
             // carries the credentials in clear text.
             Log.WriteLine("ENVIO convertido\r\n" + OcultaCredenciais(xml2));
-            // The Id attribute is inserted by text replace on the serialized XML. Only a bare
-            // "<InfDeclaracaoPrestacaoServico>" tag with no attributes or namespace prefix is
-            // matched. If the serializer ever writes that tag differently, the Id is silently left
-            // out.
+            // The serializer writes the declaration's Id attribute when the request carries one.
+            // Without it the bare "<InfDeclaracaoPrestacaoServico>" tag gets an empty Id by this
+            // text replace.
             xml2 = xml2.Replace("<InfDeclaracaoPrestacaoServico>", @"<InfDeclaracaoPrestacaoServico Id=""" + gerarNfseEnvio.Rps.InfDeclaracaoPrestacaoServico.Id + @""">");
             Log.WriteLine("ENVIO alterado3\r\n" + OcultaCredenciais(xml2));
 
@@ -235,10 +234,9 @@ namespace plugins
             // same form.
             string numeroRps = envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero + "." + envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie;
             string xmlCompleto = this.LeArquivoConsultarloteRpsResposta(envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item, numeroRps);
-            // The Situacao 3 element is removed before the test below. A missing-file message
-            // therefore no longer contains "Situacao" and goes to the else branch, where it is
-            // wrapped as a ConsultarNfseRpsResposta.
-            xmlCompleto = xmlCompleto.Replace("ConsultarLoteRpsResposta", "ConsultarNfseRpsResposta").Replace("<Situacao>3</Situacao>", "");
+            // A missing-file message contains "Situacao" and is returned by the first branch, renamed
+            // to ConsultarNfseRpsResposta and without its Situacao 3.
+            xmlCompleto = xmlCompleto.Replace("ConsultarLoteRpsResposta", "ConsultarNfseRpsResposta");
             if (xmlCompleto.Contains("Situacao"))
             {
                 // retorna erro ou nota cancelada
@@ -357,6 +355,7 @@ namespace plugins
             destInfRps.IdentificacaoRps = new tcIdentificacaoRps();
             destInfRps.IdentificacaoRps.Numero = origInfRps.IdentificacaoRps.Numero;
             destInfRps.Id = origInfRps.Id;
+            destInfDPServico.Id = origInfDeclaracaoPrestacaoServico.Id;
             // Left-pads the RPS number with zeros to at least five digits, for example "42"
             // becomes "00042". Longer numbers are left as they are, and a null number throws. The
             // query converter pads the same way with PadLeft(5, '0').
@@ -536,15 +535,15 @@ namespace plugins
                     destTomador.Endereco.CodigoMunicipio = origTomador.Endereco.CodigoMunicipio;
                     destTomador.Endereco.Uf = origTomador.Endereco.Uf;
                     destTomador.Endereco.CodigoPaisSpecified = true;
-                    // 1058 is used when the complement has no country code. A non-numeric code
-                    // makes TryParse set codigo_pais to 0, and 0 is the value stored below.
+                    // 1058 is used when the complement has no country code or a non-numeric one.
                     int codigo_pais = 1058;
                     if (orig.ComplementoServicos[0].Servico.CodigoPais != null)
                     {
                         // Caso existe complemento a tag CodPais no complemento então vamos validar o mesmo
-                        if (Int32.TryParse(orig.ComplementoServicos[0].Servico.CodigoPais, out codigo_pais))
+                        int codigo_complemento;
+                        if (Int32.TryParse(orig.ComplementoServicos[0].Servico.CodigoPais, out codigo_complemento))
                         {
-                            destTomador.Endereco.CodigoPais = codigo_pais;
+                            codigo_pais = codigo_complemento;
                         }
                     }
 
@@ -931,14 +930,13 @@ namespace plugins
             nfseDest.ValorCredito = nfseOrig.ValorCredito;
             nfseDest.ValorCreditoSpecified = nfseOrig.ValorCreditoSpecified;
 
-            // PrestadorServico must not be null. A null Complemento throws on the Equals call
-            // below.
+            // PrestadorServico must not be null. A missing or empty Complemento is left out.
             if (nfseOrig.PrestadorServico.Endereco != null)
             {
                 nfseDest.EnderecoPrestadorServico = new nfsetipos.tcEndereco();
                 nfseDest.EnderecoPrestadorServico.Endereco = nfseOrig.PrestadorServico.Endereco.Endereco;
                 nfseDest.EnderecoPrestadorServico.Numero = nfseOrig.PrestadorServico.Endereco.Numero;
-                if (!nfseOrig.PrestadorServico.Endereco.Complemento.Equals(""))
+                if (!String.IsNullOrEmpty(nfseOrig.PrestadorServico.Endereco.Complemento))
                 {
                     nfseDest.EnderecoPrestadorServico.Complemento = nfseOrig.PrestadorServico.Endereco.Complemento;
                 }
@@ -1058,8 +1056,8 @@ namespace plugins
                     declaracaoDest.Tomador.Endereco.Uf = declaracaoOrig.Tomador.Endereco.Uf;
                     declaracaoDest.Tomador.Endereco.CodigoPaisSpecified = declaracaoOrig.Tomador.Endereco.CodigoPaisSpecified;
                     declaracaoDest.Tomador.Endereco.CodigoPais = declaracaoOrig.Tomador.Endereco.CodigoPais;
-                    // Cep must be non-null for ToString to succeed.
-                    declaracaoDest.Tomador.Endereco.Cep = declaracaoOrig.Tomador.Endereco.Cep.ToString();
+                    // A missing Cep stays null.
+                    declaracaoDest.Tomador.Endereco.Cep = Convert.ToString(declaracaoOrig.Tomador.Endereco.Cep);
                 }
                 if (declaracaoOrig.Tomador.Contato != null)
                 {
@@ -1432,7 +1430,7 @@ namespace plugins
         {
             string numeroRps = envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero;
             string cnpj = envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item;
-            string dataHora = DateTime.Now.ToString("yyyy-MM-ddThh:mm:ss");
+            string dataHora = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
             string numeroNota = "";
             numeroNota = retornaNumeroNfse(numeroRps);
             string xml = "<RetCancelamento>\n" +

@@ -79,6 +79,8 @@ namespace nfsetipos
         public sbyte OptanteSimplesNacional;
         public sbyte IncentivoFiscal;
         public tcIBSCBS IBSCBS;
+        [XmlAttribute]
+        public string Id;
     }
 
     public class tcInfRps

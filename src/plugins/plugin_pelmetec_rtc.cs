@@ -75,21 +75,21 @@ namespace plugins
             GerarNfseEnvio gerarNfseEnvio = ConverteEnviarLoteRpsEnvio(envio);
 
             // salva XML convertido para análise posterior
-            System.IO.Stream stream3 = new System.IO.MemoryStream(512000);
-            XmlSerializer serial3 = new XmlSerializer(typeof(nfse_pelmetec_rtc.GerarNfseEnvio));
-            serial3.Serialize(stream3, gerarNfseEnvio);
-            stream3.Seek(0, System.IO.SeekOrigin.Begin);
-            Byte[] byte3 = new Byte[stream3.Length];
-            stream3.Read(byte3, 0, (int)stream3.Length);
-            String xml2 = System.Text.Encoding.UTF8.GetString(byte3);
+            System.IO.Stream stream = new System.IO.MemoryStream(512000);
+            XmlSerializer serial = new XmlSerializer(typeof(nfse_pelmetec_rtc.GerarNfseEnvio));
+            serial.Serialize(stream, gerarNfseEnvio);
+            stream.Seek(0, System.IO.SeekOrigin.Begin);
+            Byte[] bytes = new Byte[stream.Length];
+            stream.Read(bytes, 0, (int)stream.Length);
+            String xmlEnvio = System.Text.Encoding.UTF8.GetString(bytes);
             // The log copy has Senha and FraseSecreta masked, because the converted request
             // carries the credentials in clear text.
-            Log.WriteLine("ENVIO convertido\r\n" + OcultaCredenciais(xml2));
+            Log.WriteLine("ENVIO convertido\r\n" + OcultaCredenciais(xmlEnvio));
             // The serializer writes the declaration's Id attribute when the request carries one.
             // Without it the bare "<InfDeclaracaoPrestacaoServico>" tag gets an empty Id by this
             // text replace.
-            xml2 = xml2.Replace("<InfDeclaracaoPrestacaoServico>", @"<InfDeclaracaoPrestacaoServico Id=""" + gerarNfseEnvio.Rps.InfDeclaracaoPrestacaoServico.Id + @""">");
-            Log.WriteLine("ENVIO alterado3\r\n" + OcultaCredenciais(xml2));
+            xmlEnvio = xmlEnvio.Replace("<InfDeclaracaoPrestacaoServico>", @"<InfDeclaracaoPrestacaoServico Id=""" + gerarNfseEnvio.Rps.InfDeclaracaoPrestacaoServico.Id + @""">");
+            Log.WriteLine("ENVIO alterado3\r\n" + OcultaCredenciais(xmlEnvio));
 
             proxy_pelmetec_rtc.NFEServicesService Servico = new proxy_pelmetec_rtc.NFEServicesService();
             Servico.Url = url;
@@ -104,7 +104,7 @@ namespace plugins
             Log.WriteLine("GerarNfse");
             // The fixed header is sent as the first argument and the patched body XML as the
             // second.
-            object result = Servico.GerarNfse(CABECALHO, xml2);
+            object result = Servico.GerarNfse(CABECALHO, xmlEnvio);
             Log.WriteLine("GerarNfse OK");
 
             Log.WriteLine("RESPOSTA: \r\n" + result);
@@ -406,9 +406,9 @@ namespace plugins
             // Decides whether PIS, COFINS and CSLL are sent at all. Values "0" and "2" always give
             // false. Otherwise the answer depends only on the Tomador: false when it is absent,
             // true when its CPF/CNPJ has more than 11 characters.
-            bool isPessoaJuridica = DeveReterPisCofins(origInfDeclaracaoPrestacaoServico);
+            bool reterPisCofins = DeveReterPisCofins(origInfDeclaracaoPrestacaoServico);
 
-            if (!isPessoaJuridica)
+            if (!reterPisCofins)
             {
                 // Zeroing the values and clearing the Specified flags keeps XmlSerializer from
                 // writing these elements.
@@ -472,11 +472,11 @@ namespace plugins
             bool isIssRetido = origDadosServico.IssRetido == 1;
             // The flag is true when the incidence municipality differs from the service
             // municipality, including when neither source above set one.
-            bool isMunicipioIgual = !(destServico.MunicipioIncidencia == origDadosServico.CodigoMunicipio);
+            bool isMunicipioDiferente = !(destServico.MunicipioIncidencia == origDadosServico.CodigoMunicipio);
             // When the flag is true, the rate and ISS are sent. Otherwise both are zeroed and
             // their Specified flags cleared so they are left out.
-            bool NaoEnviarIss = (isOptanteSimples && isIssRetido) || isMunicipioIgual;
-            if (NaoEnviarIss)
+            bool enviarIss = (isOptanteSimples && isIssRetido) || isMunicipioDiferente;
+            if (enviarIss)
             {
                 destValores.Aliquota = origValores.Aliquota;
                 // Math.Round on decimal uses banker's rounding, so 12.345 becomes 12.34 and 12.355
@@ -722,18 +722,18 @@ namespace plugins
             // Verifica se o tipo da resposta do plugin é tcCompNFSe
             if (orig.Item.GetType() == typeof(nfse_pelmetec_rtc.tcCompNfse))
             {
-                nfsetipos.tcCompNfse tComNFSe = new nfsetipos.tcCompNfse();
+                nfsetipos.tcCompNfse compNfse = new nfsetipos.tcCompNfse();
 
-                tComNFSe.Nfse = new nfsetipos.tcNfse();
-                tComNFSe.Nfse.InfNfse = new nfsetipos.tcInfNfse();
+                compNfse.Nfse = new nfsetipos.tcNfse();
+                compNfse.Nfse.InfNfse = new nfsetipos.tcInfNfse();
                 nfse_pelmetec_rtc.tcInfNfse nfseOrig = ((nfse_pelmetec_rtc.tcCompNfse)orig.Item).Nfse.InfNfse;
-                nfsetipos.tcInfNfse nfseDest = tComNFSe.Nfse.InfNfse;
+                nfsetipos.tcInfNfse nfseDest = compNfse.Nfse.InfNfse;
                 
                 // Processa o XML do retorno e converte para o layout de entrada do integrador (nf-servicecs.xsd)
                 ConverteNfse(nfseOrig, nfseDest);
-                tComNFSe.Nfse.versao = "2.00"; // conforme schema de entrada do nf-service
+                compNfse.Nfse.versao = "2.00"; // conforme schema de entrada do nf-service
 
-                dest.Item = tComNFSe;
+                dest.Item = compNfse;
             }
 
             return dest;
@@ -1211,7 +1211,7 @@ namespace plugins
         private static bool DeveReterPisCofins(nfsetipos.tcInfDeclaracaoPrestacaoServico declaracaoOrig)
         {
             // Setar a condição PIS/COFINS/CSRF
-            bool isPessoaJuridica = false;
+            bool reterPisCofins = false;
 
             // A null tpRetPisCofins throws here. BeltaroEnviarLoteRps rejects empty values before
             // conversion reaches this point.
@@ -1222,15 +1222,15 @@ namespace plugins
             if (declaracaoOrig.Servico.tpRetPisCofins.Equals("1") || declaracaoOrig.Servico.tpRetPisCofins.Equals("3")) // Reter PIS/Cofins: 1 = Sim ou 3 = Sim e CSLL
             {
                 nfsecomum.Log.WriteLine("tpRetPisCofins: " + declaracaoOrig.Servico.tpRetPisCofins);
-                isPessoaJuridica = true;
+                reterPisCofins = true;
             }
 
             nfsetipos.tcDadosTomador tomador = declaracaoOrig.Tomador;
             if (tomador == null)
             {
                 nfsecomum.Log.WriteLine("Tomador nulo ou seja não enviado");
-                isPessoaJuridica = false;
-                return isPessoaJuridica;
+                reterPisCofins = false;
+                return reterPisCofins;
             }
 
             // More than 11 characters is treated as a CNPJ, because a CPF has 11 digits. A missing
@@ -1238,15 +1238,15 @@ namespace plugins
             if (tomador.IdentificacaoTomador != null && tomador.IdentificacaoTomador.CpfCnpj != null && tomador.IdentificacaoTomador.CpfCnpj.Item != null && tomador.IdentificacaoTomador.CpfCnpj.Item.Length > 11)
             {
                 nfsecomum.Log.WriteLine("Tomador é Pessoa Jurídica!!!");
-                isPessoaJuridica = true;
+                reterPisCofins = true;
             }
             else
             {
                 nfsecomum.Log.WriteLine("Tomador é Pessoa Física!!!");
-                isPessoaJuridica = false;
+                reterPisCofins = false;
             }
 
-            return isPessoaJuridica;
+            return reterPisCofins;
         }
 
         /// <summary>

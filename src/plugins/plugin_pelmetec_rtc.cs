@@ -124,7 +124,6 @@ namespace plugins
 
             XmlNodeList listNumero = null;
             XmlNodeList listDataEmissao = null;
-            XmlNodeList listCodigoVerificacao = null;
             try
             {
                 // pega informações para enviar a resposta
@@ -134,7 +133,6 @@ namespace plugins
                 // Numero first, such as one inside IdentificacaoRps, changes what is stored.
                 listNumero = xdoc.GetElementsByTagName("Numero");
                 listDataEmissao = xdoc.GetElementsByTagName("DataEmissao");
-                listCodigoVerificacao = xdoc.GetElementsByTagName("CodigoVerificacao");
                 if (listNumero != null && listNumero.Count > 0)
                 {
                     // esses dados são recebidos na criação
@@ -240,13 +238,13 @@ namespace plugins
             if (xmlCompleto.Contains("Situacao"))
             {
                 // retorna erro ou nota cancelada
-                xmlCompleto = xmlCompleto.Replace("ConsultarLoteRpsResposta", "ConsultarNfseRpsResposta").Replace("<Situacao>3</Situacao>", ""); ;
+                xmlCompleto = xmlCompleto.Replace("ConsultarLoteRpsResposta", "ConsultarNfseRpsResposta").Replace("<Situacao>3</Situacao>", "");
                 resposta = xmlCompleto;
             }
             else
             {
                 xmlCompleto = xmlCompleto.Replace("<GerarNfseResposta>", "").Replace("</GerarNfseResposta>", "").Replace(@"<?xml version=""1.0"" encoding=""iso-8859-1""?>", "");
-                xmlCompleto = xmlCompleto.Replace("<ListaNfse>", "").Replace("</ListaNfse>", ""); ;
+                xmlCompleto = xmlCompleto.Replace("<ListaNfse>", "").Replace("</ListaNfse>", "");
                 resposta = @"<?xml version=""1.0""?><ConsultarNfseRpsResposta xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns=""http://www.abrasf.org.br/nfse.xsd"">" + xmlCompleto + "</ConsultarNfseRpsResposta>";
             }
         }
@@ -426,7 +424,7 @@ namespace plugins
                 origInfRps.IdentificacaoRps.Numero, origInfRps.IdentificacaoRps.Serie, origInfRps.IdentificacaoRps.Tipo);
             if (!String.IsNullOrEmpty(codigoNBS))
                 destServico.cNBS = codigoNBS;
-            if (!String.IsNullOrEmpty(orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Servico.CodigoNbs))
+            if (!String.IsNullOrEmpty(origInfDeclaracaoPrestacaoServico.Servico.CodigoNbs))
                 destServico.cNBS = origInfDeclaracaoPrestacaoServico.Servico.CodigoNbs;
             // The whole IBSCBS chain must be present. A missing level throws
             // NullReferenceException before anything is sent.
@@ -500,7 +498,7 @@ namespace plugins
             destInfDPServico.Prestador = new tcIdentificacaoPrestador();
             destInfDPServico.Prestador.CpfCnpj = new tcCpfCnpj();
             // conversao para interface ABRASF
-            destInfDPServico.Prestador.CpfCnpj.ItemElementName = (nfse_pelmetec_rtc.ItemChoiceType)(origInfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf);
+            destInfDPServico.Prestador.CpfCnpj.ItemElementName = origInfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf;
             destInfDPServico.Prestador.CpfCnpj.Item = origInfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.Item;
             destInfDPServico.Prestador.InscricaoMunicipal = origInfDeclaracaoPrestacaoServico.Prestador.InscricaoMunicipal;
             #endregion
@@ -518,7 +516,7 @@ namespace plugins
                     {
                         destTomador.IdentificacaoTomador.CpfCnpj = new tcCpfCnpj();
                         // conversao para interface ABRASF
-                        destTomador.IdentificacaoTomador.CpfCnpj.ItemElementName = (nfse_pelmetec_rtc.ItemChoiceType)(origTomador.IdentificacaoTomador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf);
+                        destTomador.IdentificacaoTomador.CpfCnpj.ItemElementName = origTomador.IdentificacaoTomador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf;
                         destTomador.IdentificacaoTomador.CpfCnpj.Item = origTomador.IdentificacaoTomador.CpfCnpj.Item;
                     }
                     destTomador.IdentificacaoTomador.InscricaoMunicipal = origTomador.IdentificacaoTomador.InscricaoMunicipal;
@@ -627,7 +625,7 @@ namespace plugins
             envio.Prestador = new tcIdentificacaoPrestador();
             envio.Prestador.CpfCnpj = new tcCpfCnpj();
             // conversao para interface ABRASF
-            envio.Prestador.CpfCnpj.ItemElementName = (nfse_pelmetec_rtc.ItemChoiceType)(orig.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf);
+            envio.Prestador.CpfCnpj.ItemElementName = orig.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf;
             envio.Prestador.CpfCnpj.Item = orig.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.Item;
             envio.Prestador.InscricaoMunicipal = orig.ConsultarLoteRpsEnvio.Prestador.InscricaoMunicipal;
             envio.Protocolo = orig.ConsultarLoteRpsEnvio.Protocolo;
@@ -686,7 +684,7 @@ namespace plugins
             envio.Prestador = new tcIdentificacaoPrestador();
             envio.Prestador.CpfCnpj = new tcCpfCnpj();
             // conversao para interface ABRASF
-            envio.Prestador.CpfCnpj.ItemElementName = (nfse_pelmetec_rtc.ItemChoiceType)(orig.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf);
+            envio.Prestador.CpfCnpj.ItemElementName = orig.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf;
             envio.Prestador.CpfCnpj.Item = orig.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item;
             envio.Prestador.InscricaoMunicipal = orig.ConsultarNfseRpsEnvio.Prestador.InscricaoMunicipal;
             envio.IdentificacaoRps = new tcIdentificacaoRps();
@@ -1084,7 +1082,7 @@ namespace plugins
             envio.Prestador = new tcIdentificacaoPrestador();
             envio.Prestador.CpfCnpj = new tcCpfCnpj();
             // conversao para interface ABRASF
-            envio.Prestador.CpfCnpj.ItemElementName = (nfse_pelmetec_rtc.ItemChoiceType)(orig.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf);
+            envio.Prestador.CpfCnpj.ItemElementName = orig.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cnpj ? nfse_pelmetec_rtc.ItemChoiceType.Cnpj : nfse_pelmetec_rtc.ItemChoiceType.Cpf;
             envio.Prestador.CpfCnpj.Item = orig.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.Item;
             envio.Prestador.InscricaoMunicipal = orig.ConsultarNfseFaixaEnvio.Prestador.InscricaoMunicipal;
             envio.Faixa = new nfse_pelmetec_rtc.ConsultarNfseFaixaEnvioFaixa();
@@ -1190,7 +1188,7 @@ namespace plugins
         {
             XmlDocument doc = new XmlDocument();
             doc.Load("integrador_nfse.xml");
-            XmlNode raiz = doc.FirstChild.NextSibling as XmlNode;
+            XmlNode raiz = doc.FirstChild.NextSibling;
             string numeroNotaPrefeitura = "";
             foreach (XmlNode nodeCNPJ in raiz)
             {
@@ -1205,7 +1203,7 @@ namespace plugins
                     }
                 }
             }
-            return (numeroNotaPrefeitura.Equals("s") ? true : false);
+            return numeroNotaPrefeitura.Equals("s");
         }
 
         private static bool DeveReterPisCofins(nfsetipos.tcInfDeclaracaoPrestacaoServico declaracaoOrig)
@@ -1229,8 +1227,7 @@ namespace plugins
             if (tomador == null)
             {
                 nfsecomum.Log.WriteLine("Tomador nulo ou seja não enviado");
-                reterPisCofins = false;
-                return reterPisCofins;
+                return false;
             }
 
             // More than 11 characters is treated as a CNPJ, because a CPF has 11 digits. A missing
@@ -1369,7 +1366,7 @@ namespace plugins
                 if (listInscricaoMunicipal[2] != null)
                 {
                     listInscricaoMunicipal[2].InnerText = "";
-                    resp = doc.OuterXml.ToString();
+                    resp = doc.OuterXml;
                     resp = resp.Replace("</IdentificacaoTomador><InscricaoMunicipal>", "</IdentificacaoTomador>");
                     resp = resp.Replace("</InscricaoMunicipal><RazaoSocial>", "<RazaoSocial>");
                 }
@@ -1431,8 +1428,7 @@ namespace plugins
             string numeroRps = envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero;
             string cnpj = envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item;
             string dataHora = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
-            string numeroNota = "";
-            numeroNota = retornaNumeroNfse(numeroRps);
+            string numeroNota = retornaNumeroNfse(numeroRps);
             string xml = "<RetCancelamento>\n" +
                 " <NfseCancelamento versao=\"2.00\">\n" +
                 "  <Confirmacao>\n" +
@@ -1620,7 +1616,7 @@ namespace plugins
                 // Any read failure, including a missing file, becomes a stored-style error reply
                 // with Situacao 3. The callers tell this apart from a real reply by looking for
                 // the text "Situacao".
-                return xmlCompleto = "<ConsultarLoteRpsResposta><Situacao>3</Situacao><ListaMensagemRetorno><MensagemRetorno><Codigo>99</Codigo><Mensagem>Arquivo " + chave + " n�o encontrado na pasta lotes!</Mensagem><Correcao></Correcao></MensagemRetorno></ListaMensagemRetorno></ConsultarLoteRpsResposta>";
+                return "<ConsultarLoteRpsResposta><Situacao>3</Situacao><ListaMensagemRetorno><MensagemRetorno><Codigo>99</Codigo><Mensagem>Arquivo " + chave + " n�o encontrado na pasta lotes!</Mensagem><Correcao></Correcao></MensagemRetorno></ListaMensagemRetorno></ConsultarLoteRpsResposta>";
             }
         }
         #endregion

@@ -227,8 +227,8 @@ namespace plugins
             Log.WriteLine("plugin_pelmetec_rtc BeltaroConsultarNfseRpsEnvio " + VERSAO);
 
 
-            // The key uses the number and series exactly as the query sends them. Line 132 stores
-            // the file under the RPS number before it is zero-padded, so both sides must use the
+            // The key uses the number and series exactly as the query sends them. BeltaroEnviarLoteRps
+            // stores the file under the RPS number before it is zero-padded, so both sides must use the
             // same form.
             string numeroRps = envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero + "." + envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie;
             string xmlCompleto = this.LeArquivoConsultarloteRpsResposta(envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item, numeroRps);
@@ -252,7 +252,7 @@ namespace plugins
 
 
 
-        #region CONSULTA NFSE CANCELAMENTO
+        #region CONSULTA NFSE
         /// <summary>
         /// Only "h" maps to "T". Every other value, including null, gives "P".
         /// </summary>

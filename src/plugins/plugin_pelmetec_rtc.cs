@@ -238,7 +238,7 @@ namespace plugins
             if (xmlCompleto.Contains("Situacao"))
             {
                 // retorna erro ou nota cancelada
-                xmlCompleto = xmlCompleto.Replace("ConsultarLoteRpsResposta", "ConsultarNfseRpsResposta").Replace("<Situacao>3</Situacao>", "");
+                xmlCompleto = xmlCompleto.Replace("<Situacao>3</Situacao>", "");
                 resposta = xmlCompleto;
             }
             else
